@@ -1,0 +1,21 @@
+using UnityEngine;
+
+/// <summary>
+/// Trigger that pushes any object tagged "Player" on entry; its Rigidbody2D takes the force.
+/// </summary>
+public class booster : MonoBehaviour
+{
+    public float boosterSpeed;
+
+     /// <summary>
+     /// boosterSpeed scales the player's current velocity, so a player standing still gets only the
+     /// constant and position terms.
+     /// </summary>
+     private void OnTriggerEnter2D(Collider2D col) {
+        if (col.gameObject.tag == "Player") {
+            Debug.Log("Contacted Booster");
+            Rigidbody2D CollidedObject = col.gameObject.GetComponent<Rigidbody2D>();
+            CollidedObject.AddForce(new Vector2(1, 1) + (CollidedObject.velocity * boosterSpeed) + CollidedObject.position);
+        }
+    }
+}
