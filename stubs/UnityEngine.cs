@@ -3,7 +3,6 @@
 // the host (example/) plays the frames and the physics engine's part.
 using System;
 using System.Collections.Generic;
-using System.Globalization;
 using System.Linq;
 using System.Reflection;
 
@@ -22,14 +21,14 @@ namespace UnityEngine
         public static Vector2 operator /(Vector2 a, float d) => new Vector2(a.x / d, a.y / d);
         public static implicit operator Vector2(Vector3 v) => new Vector2(v.x, v.y);
         public static implicit operator Vector3(Vector2 v) => new Vector3(v.x, v.y, 0);
-        public override string ToString() => string.Format(CultureInfo.InvariantCulture, "({0:F2}, {1:F2})", x, y);
+        public override string ToString() => FormattableString.Invariant($"({x:F2}, {y:F2})");
     }
 
     public struct Vector3
     {
         public float x, y, z;
         public Vector3(float x, float y, float z) { this.x = x; this.y = y; this.z = z; }
-        public override string ToString() => string.Format(CultureInfo.InvariantCulture, "({0:F2}, {1:F2}, {2:F2})", x, y, z);
+        public override string ToString() => FormattableString.Invariant($"({x:F2}, {y:F2}, {z:F2})");
     }
 
     public static class Mathf
@@ -62,7 +61,7 @@ namespace UnityEngine
         static HashSet<KeyCode> held = new HashSet<KeyCode>(), before = new HashSet<KeyCode>();
         public static Vector3 mousePosition;
 
-        /// <summary>Called by the host at the start of each frame with the keys held in it.</summary>
+        // The host begins each frame with the keys held in it.
         public static void BeginFrame(IEnumerable<KeyCode> keys) {
             before = held;
             held = new HashSet<KeyCode>(keys);
@@ -100,7 +99,6 @@ namespace UnityEngine
 
         public T GetComponent<T>() => components.OfType<T>().FirstOrDefault();
 
-        /// <summary>Calls the method of that name, private or public, on each component that has it.</summary>
         public void SendMessage(string methodName, object value = null) {
             foreach (Component component in components.ToList()) {
                 MethodInfo method = component.GetType().GetMethod(methodName, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
@@ -127,18 +125,12 @@ namespace UnityEngine
     {
         public Vector3 position, eulerAngles;
         readonly List<Transform> children = new List<Transform>();
-        Transform parent;
 
-        public void SetParent(Transform newParent) {
-            parent?.children.Remove(this);
-            parent = newParent;
-            parent?.children.Add(this);
-        }
+        public void SetParent(Transform parent) => parent.children.Add(this);
 
         public Transform Find(string childName) => children.FirstOrDefault(child => child.gameObject.name == childName);
     }
 
-    /// <summary>An orthographic 2D camera of 800 x 600 pixels.</summary>
     public class Camera : Behaviour
     {
         public float orthographicSize = 5;
@@ -191,7 +183,7 @@ namespace UnityEngine.SceneManagement
 
     public static class SceneManager
     {
-        /// <summary>The build settings' scenes in order; the host fills them and builds the scene asked for.</summary>
+        // The build settings' scenes in order; the host fills them and builds the scene asked for.
         public static string[] scenesInBuild = new string[0];
         public static int activeIndex, requestedIndex = -1;
 
