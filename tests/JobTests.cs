@@ -90,9 +90,9 @@ public class JobTests
         Build(0);
         Play("Space", MouseAt(15, 4) + " Mouse0");
         Release(false);
-        Play("120", "90 D", "", "mouse=400,300 Mouse0", "");
+        Play("120", "90 D", "", "mouse=400,300 Mouse0");
         Assert.False(joint.enabled);
-        Play(MouseAt(15, 4) + " Mouse0");
+        Play("", MouseAt(15, 4) + " Mouse0");
         Assert.True(joint.enabled && rope.enabled);
         Assert.Equal(new Vector2(15, 4), joint.connectedAnchor);
         Assert.Equal(new Vector3(15, 4, 0), rope.GetPosition(0));
@@ -109,6 +109,7 @@ public class JobTests
         Play("W", "E");
         Release(false);
         Play("120", "90 D", "", "E");
+        Assert.True(joint.enabled && rope.enabled);
         Assert.Equal(new Vector2(15, 4), joint.connectedAnchor);
         Play("30 E W");
         Release(true);
