@@ -28,10 +28,10 @@ public class GameManager : MonoBehaviour
     }
 
     private void Update() {
-        // Fractional seconds, e.g. timer 12.345 gives 0.345, and dropping the "0." prefix shows
-        // "345".
+        // Fractional seconds, e.g. timer 12.345 gives 0.345, cut to whole milliseconds, and dropping
+        // the "0." prefix shows "345".
         decimalPoints = timer % 1;
-        string decimalString = decimalPoints.ToString();
+        string decimalString = ((int)(decimalPoints * 1000) / 1000f).ToString("0.000");
         decimalString = string.Join(string.Empty, decimalString.Skip(2));
 
         // flags[0] is the start line and flags[1] the finish; the list needs at least two entries

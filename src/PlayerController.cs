@@ -50,9 +50,10 @@ public class PlayerController : MonoBehaviour
         transform.Find("FirePointAxis").transform.eulerAngles = new Vector3(0, 0, angle);
 
         // Both ranges must hold; when several points qualify, the last in the list wins.
+        this.grapplePoint = null;
         foreach(GameObject grapplePoint in grapplePoints) {
             if (Vector2.Distance(targetPos, grapplePoint.transform.position) < grappleAssistDistance && Vector2.Distance(transform.position, grapplePoint.transform.position) < grappleDistance) {
-                // Stays selected after the cursor moves away, until the button is released.
+                // Chosen afresh each frame, so a point the cursor or player has left is not grabbed.
                 this.grapplePoint = grapplePoint;
                 grappleAssistVisual.transform.position = this.grapplePoint.transform.position;
             }
@@ -75,9 +76,8 @@ public class PlayerController : MonoBehaviour
             lineRenderer.enabled = false;
             grapplePoint = null;
             if (isGrappled) {
-                // Release impulse grows with swing speed times grappleBoost, plus the current
-                // position vector.
-                rb.AddForce(new Vector2(rb.velocity.x, rb.velocity.y) * grappleBoost + new Vector2(rb.position.x, rb.position.y), ForceMode2D.Impulse);
+                // Release impulse grows with swing speed times grappleBoost.
+                rb.AddForce(new Vector2(rb.velocity.x, rb.velocity.y) * grappleBoost, ForceMode2D.Impulse);
             }
             // Cleared after the boost so releasing without a grab gives no impulse.
             isGrappled = false;
@@ -103,9 +103,11 @@ public class PlayerController : MonoBehaviour
         else {
             acceleration = defaultAcceleration;
         }
-        // Horizontal velocity is overwritten each frame, so only vertical motion keeps outside
-        // forces across frames.
-        rb.velocity = new Vector2(movement.x * acceleration, rb.velocity.y); 
+        // Horizontal velocity follows the input on the ground or while a direction is held; in the
+        // air with no input it keeps the boost and swing momentum.
+        if (isGrounded || movement.x != 0) {
+            rb.velocity = new Vector2(movement.x * acceleration, rb.velocity.y); 
+        }
     }
 
     public void OnCollisionEnter2D(Collision2D col) {

@@ -41,9 +41,10 @@ public class PlayerControllerRangeMode : MonoBehaviour
         movement.x = Input.GetAxisRaw("Horizontal");
 
         // With several points in range, the last one listed is chosen.
+        this.grapplePoint = null;
         foreach(GameObject grapplePoint in grapplePoints) {
             if (Vector2.Distance(transform.position, grapplePoint.transform.position) < grappleDistance) {
-                // Stays set after moving out of range until grappleKey is released.
+                // Chosen afresh each frame, so a point the player has left is not grabbed.
                 this.grapplePoint = grapplePoint;
             }
         }
@@ -65,9 +66,8 @@ public class PlayerControllerRangeMode : MonoBehaviour
             lineRenderer.enabled = false;
             grapplePoint = null;
             if (isGrappled) {
-                // Same release impulse as the mouse controller: velocity times grappleBoost plus
-                // position.
-                rb.AddForce(new Vector2(rb.velocity.x, rb.velocity.y) * grappleBoost + new Vector2(rb.position.x, rb.position.y), ForceMode2D.Impulse);
+                // Same release impulse as the mouse controller: velocity times grappleBoost.
+                rb.AddForce(new Vector2(rb.velocity.x, rb.velocity.y) * grappleBoost, ForceMode2D.Impulse);
             }
             isGrappled = false;
         }
@@ -90,7 +90,10 @@ public class PlayerControllerRangeMode : MonoBehaviour
         else {
             acceleration = defaultAcceleration;
         }
-        rb.velocity = new Vector2(movement.x * acceleration, rb.velocity.y); 
+        // In the air with no input, horizontal momentum is kept.
+        if (isGrounded || movement.x != 0) {
+            rb.velocity = new Vector2(movement.x * acceleration, rb.velocity.y); 
+        }
     }
 
     public void OnCollisionEnter2D(Collision2D col) {

@@ -9,13 +9,13 @@ public class booster : MonoBehaviour
 
      /// <summary>
      /// boosterSpeed scales the player's current velocity, so a player standing still gets only the
-     /// constant and position terms.
+     /// constant term.
      /// </summary>
      private void OnTriggerEnter2D(Collider2D col) {
         if (col.gameObject.tag == "Player") {
             Debug.Log("Contacted Booster");
             Rigidbody2D CollidedObject = col.gameObject.GetComponent<Rigidbody2D>();
-            CollidedObject.AddForce(new Vector2(1, 1) + (CollidedObject.velocity * boosterSpeed) + CollidedObject.position);
+            CollidedObject.AddForce(new Vector2(1, 1) + (CollidedObject.velocity * boosterSpeed));
         }
     }
 }

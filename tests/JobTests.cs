@@ -33,11 +33,12 @@ public class JobTests
     // The camera follows the player: 60 pixels a unit from the screen's middle.
     static string MouseAt(float x, float y) => FormattableString.Invariant($"mouse={400 + (x - rb.position.x) * 60},{300 + (y - rb.position.y) * 60}");
 
-    // Releases the grapple in the air: the boost adds velocity x grappleBoost (1.5) plus position.
+    // Releases the grapple in the air with no key held: the boost adds velocity x grappleBoost (1.5),
+    // and the momentum is kept.
     static void Release(bool boosted) {
-        float vy = rb.velocity.y, y = rb.position.y;
+        Vector2 v = rb.velocity * (boosted ? 2.5f : 1) - new Vector2(0, Fall);
         Play("");
-        Assert.Equal(vy + (boosted ? vy * 1.5f + y : 0) - Fall, rb.velocity.y, 3);
+        Assert.Equal(0, Vector2.Distance(v, rb.velocity), 3);
         Assert.False(joint.enabled || rope.enabled);
     }
 
@@ -90,15 +91,16 @@ public class JobTests
         Build(0);
         Play("Space", MouseAt(15, 4) + " Mouse0");
         Release(false);
-        Play("120", "90 D", "", "mouse=400,300 Mouse0");
+        Play("120", "90 D", "");
+        Play(MouseAt(15, 4), "mouse=400,300 Mouse0");
         Assert.False(joint.enabled);
         Play("", MouseAt(15, 4) + " Mouse0");
         Assert.True(joint.enabled && rope.enabled);
         Assert.Equal(new Vector2(15, 4), joint.connectedAnchor);
         Assert.Equal(new Vector3(15, 4, 0), rope.GetPosition(0));
-        Play("30 Mouse0 Space");
+        Play("30 Mouse0 Space D");
         Vector3 at = player.transform.position;
-        Play("Mouse0");
+        Play("Mouse0 D");
         Assert.Equal(at, rope.GetPosition(1));
         Release(true);
     }
@@ -106,12 +108,12 @@ public class JobTests
     [Fact]
     public void GrappleKeyNeedsAPointInReach() {
         Build(1);
-        Play("W", "E");
+        Play("90 D", "70 A", "", "W", "E");
         Release(false);
         Play("120", "90 D", "", "E");
         Assert.True(joint.enabled && rope.enabled);
         Assert.Equal(new Vector2(15, 4), joint.connectedAnchor);
-        Play("30 E W");
+        Play("30 E W D");
         Release(true);
     }
 
@@ -122,7 +124,8 @@ public class JobTests
         Build(0);
         player.tag = tag;
         RunTo(20);
-        Assert.Equal(pushed, rb.velocity.y > 0);
+        float a = player.GetComponent<PlayerController>().acceleration;
+        Assert.Equal(pushed ? new Vector2(a + (1 + 2 * a) / 50, 0.02f) : new Vector2(a, 0), rb.velocity);
     }
 
     [Fact]
