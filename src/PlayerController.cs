@@ -47,7 +47,7 @@ public class PlayerController : MonoBehaviour
         lookDir = (targetPos - new Vector2(transform.position.x, transform.position.y)).normalized;
         float angle = Mathf.Atan2(lookDir.y, lookDir.x) * Mathf.Rad2Deg;
         // Looked up by name each frame; the child "FirePointAxis" must exist or this throws.
-        transform.Find("FirePointAxis").transform.eulerAngles = new Vector3(0, 0, angle);
+        transform.Find("FirePointAxis").eulerAngles = new Vector3(0, 0, angle);
 
         // Both ranges must hold; when several points qualify, the last in the list wins.
         this.grapplePoint = null;
@@ -62,7 +62,7 @@ public class PlayerController : MonoBehaviour
         if (Input.GetMouseButtonDown(0)) {
             if (grapplePoint != null) {
                 lineRenderer.SetPosition(0, grapplePoint.transform.position);
-                lineRenderer.SetPosition(1, firePoint.transform.position);
+                lineRenderer.SetPosition(1, firePoint.position);
                 // Anchor is in world space here, fixed at the point's position when grabbed.
                 distanceJoint.connectedAnchor = grapplePoint.transform.position;
                 distanceJoint.enabled = true;
@@ -77,7 +77,7 @@ public class PlayerController : MonoBehaviour
             grapplePoint = null;
             if (isGrappled) {
                 // Release impulse grows with swing speed times grappleBoost.
-                rb.AddForce(new Vector2(rb.velocity.x, rb.velocity.y) * grappleBoost, ForceMode2D.Impulse);
+                rb.AddForce(rb.velocity * grappleBoost, ForceMode2D.Impulse);
             }
             // Cleared after the boost so releasing without a grab gives no impulse.
             isGrappled = false;

@@ -53,7 +53,7 @@ public class PlayerControllerRangeMode : MonoBehaviour
         if (Input.GetKeyDown(grappleKey)) {
             if (grapplePoint != null) {
                 lineRenderer.SetPosition(0, grapplePoint.transform.position);
-                lineRenderer.SetPosition(1, firePoint.transform.position);
+                lineRenderer.SetPosition(1, firePoint.position);
                 distanceJoint.connectedAnchor = grapplePoint.transform.position;
                 distanceJoint.enabled = true;
                 lineRenderer.enabled = true;
@@ -67,7 +67,7 @@ public class PlayerControllerRangeMode : MonoBehaviour
             grapplePoint = null;
             if (isGrappled) {
                 // Same release impulse as the mouse controller: velocity times grappleBoost.
-                rb.AddForce(new Vector2(rb.velocity.x, rb.velocity.y) * grappleBoost, ForceMode2D.Impulse);
+                rb.AddForce(rb.velocity * grappleBoost, ForceMode2D.Impulse);
             }
             isGrappled = false;
         }
