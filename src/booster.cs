@@ -14,8 +14,8 @@ public class booster : MonoBehaviour
      private void OnTriggerEnter2D(Collider2D col) {
         if (col.gameObject.tag == "Player") {
             Debug.Log("Contacted Booster");
-            Rigidbody2D CollidedObject = col.gameObject.GetComponent<Rigidbody2D>();
-            CollidedObject.AddForce(new Vector2(1, 1) + (CollidedObject.velocity * boosterSpeed));
+            Rigidbody2D collidedBody = col.gameObject.GetComponent<Rigidbody2D>();
+            collidedBody.AddForce(new Vector2(1, 1) + (collidedBody.velocity * boosterSpeed));
         }
     }
 }
